@@ -61,4 +61,7 @@ static class Chat
         ChatHelper.SendChatMessageOfType(w.EntityManager, text, ChatMessageType.Local, default);
         return true;
     }
+
+    /// <summary>Shows a line in the player's own chat window only: nothing goes to the server.</summary>
+    public static void Reply(EntityManager em, string text) => ClientSystemChatUtils.AddLocalSystemMessage(em, text);
 }
