@@ -1,5 +1,6 @@
 using BepInEx;
 using BepInEx.Unity.IL2CPP;
+using HarmonyLib;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -42,6 +43,7 @@ public class Plugin : BasePlugin
         Ui.ApplyTheme(s.Theme);
         Overlay.Init(s);
         AddComponent<Runner>();
+        new Harmony(Guid).PatchAll(typeof(Plugin).Assembly);
         Log.LogInfo($"{Name} {Version} loaded, {Macros.All.Count} macro(s), {s.Buttons.Count} screen button(s)");
     }
 
