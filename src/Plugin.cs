@@ -39,6 +39,7 @@ public class Plugin : BasePlugin
         };
         try { Macros.Load(); }
         catch (Exception e) { Log.LogError($"macros could not be read: {e.Message}"); }
+        Binds.Load();
 
         Ui.ApplyTheme(s.Theme);
         Overlay.Init(s);
@@ -100,9 +101,12 @@ public class Plugin : BasePlugin
                 Overlay.Frame(kb);
                 // Busy blocks a second hotkey while one plays; while typing, the keys belong to
                 // the chat or a text field and must not fire macros.
-                if (kb == null || Busy || KeyCombo.Recording || Macros.All.Count == 0 || !Overlay.Visible || Chat.IsTyping()) return;
+                if (kb == null || Busy || KeyCombo.Recording || !Overlay.Visible || Chat.IsTyping()) return;
                 Macro hit = KeyCombo.Pressed(kb, Macros.All);
                 if (hit != null) Run(hit);
+                // a key bound with .bind runs its commands the same way
+                foreach (var b in Binds.All)
+                    if (kb[b.Key].wasPressedThisFrame) Run(new Macro { Commands = new(b.Value) });
             }
             catch (Exception e) { L.LogError(e); _queue.Clear(); }
         }
