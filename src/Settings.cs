@@ -157,7 +157,7 @@ public class Settings
         public float Width { get; set; } = 56;
         public float Height { get; set; } = 56;
         /// <summary>Caption: the menu button's own, a screen button's while no macro is on it.</summary>
-        public string Text { get; set; }
+        public string Text { get; set; } = "";
     }
 
     /// <summary>The macro menu.</summary>
