@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -35,4 +36,12 @@ static class Game
         game.WaitForExit();
         return output;
     }
+
+    /// <summary>The lines that went to the game's chat, in order.</summary>
+    public static string[] Chat(string output)
+        => output.Split('\n').Where(l => l.StartsWith("[chat Local] ")).Select(l => l.Substring(13).Trim()).ToArray();
+
+    /// <summary>What each `screen` printed, up to the next command.</summary>
+    public static string[] Screens(string output)
+        => output.Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
 }
