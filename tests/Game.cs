@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -36,6 +37,13 @@ static class Game
         game.WaitForExit();
         return output;
     }
+
+    /// <summary>Puts a file into the config folder before the game starts.</summary>
+    public static void Write(string dir, string file, string text) => File.WriteAllText(Path.Combine(dir, file), text);
+
+    /// <summary>The macros saved in the config folder.</summary>
+    public static Macro[] Saved(string dir)
+        => JsonSerializer.Deserialize<Macro[]>(File.ReadAllText(Path.Combine(dir, "CommandBinds.macros.json")));
 
     /// <summary>The lines that went to the game's chat, in order.</summary>
     public static string[] Chat(string output)

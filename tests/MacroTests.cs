@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using BepInEx;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -15,7 +14,7 @@ public class MacroTests
     public void MacroRunsFromButtonTileAndHotkeyOneCommandEveryFifthOfASecondButNotWhileTyping()
     {
         string dir = Game.NewFolder();
-        File.WriteAllText(Path.Combine(dir, "CommandBinds.macros.json"),
+        Game.Write(dir, "CommandBinds.macros.json",
             "[{ \"Name\": \"M1\", \"Commands\": [\".a\", \".b\", \".c\"], \"Keys\": [\"F9\"], \"Button\": \"B1\" }, { \"Name\": \"M2\", \"Commands\": [\".z\"] }]");
         string output = Game.Play(dir, "wait 0.1", "click Bind_B1", "wait 0.1", "click Macros", "click M2", "wait 0.6",
             "click M2", "wait 0.3", "key F9", "wait 0.6", "click +", "field 1 x", "key F9", "wait 0.5");
@@ -28,12 +27,11 @@ public class MacroTests
     public void OldBindsFileBecomesMacrosWhenThereIsNoMacrosFile()
     {
         string dir = Game.NewFolder();
-        File.WriteAllText(Path.Combine(dir, "vrisingmod.commandbinds.txt"), "F5\t.a; .b\nnot a bind\nk\t.c .d; hello\n");
+        Game.Write(dir, "vrisingmod.commandbinds.txt", "F5\t.a; .b\nnot a bind\nk\t.c .d; hello\n");
         Assert.Contains("2 bind(s) from 0.1 turned into macros", Game.Play(dir, "wait 0.1"));
 
-        var macros = JsonSerializer.Deserialize<Macro[]>(File.ReadAllText(Path.Combine(dir, "CommandBinds.macros.json")));
         Assert.Equal(new[] { "M1: F5 .a .b", "M2: K .c .d" },
-            macros.Select(m => $"{m.Name}: {string.Join(" ", m.Keys.Concat(m.Commands))}"));
+            Game.Saved(dir).Select(m => $"{m.Name}: {string.Join(" ", m.Keys.Concat(m.Commands))}"));
     }
 
     [Fact]

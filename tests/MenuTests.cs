@@ -1,17 +1,11 @@
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using Xunit;
 
 namespace CommandBinds.Tests;
 
 public class MenuTests
 {
-    static Macro[] Saved(string dir)
-        => JsonSerializer.Deserialize<Macro[]>(File.ReadAllText(Path.Combine(dir, "CommandBinds.macros.json")));
-
-    static void Write(string dir, string file, string text) => File.WriteAllText(Path.Combine(dir, file), text);
-
     [Fact]
     public void OverlayShowsInTheWorldHidesWhenThePlayerLeavesAndCancelsARecording()
     {
@@ -29,8 +23,8 @@ public class MenuTests
     public void MenuButtonOpensAndClosesTheMenuWhoseTilesArePaged()
     {
         string dir = Game.NewFolder();
-        Write(dir, "CommandBinds.json", "{ \"Menu\": { \"Columns\": 1, \"Rows\": 1 } }");
-        Write(dir, "CommandBinds.macros.json", "[{ \"Name\": \"M1\", \"Commands\": [\".a\"] }]");
+        Game.Write(dir, "CommandBinds.json", "{ \"Menu\": { \"Columns\": 1, \"Rows\": 1 } }");
+        Game.Write(dir, "CommandBinds.macros.json", "[{ \"Name\": \"M1\", \"Commands\": [\".a\"] }]");
         string[] screens = Game.Screens(Game.Play(dir, "wait 0.1", "click Macros", "screen", "click >", "screen", "click Macros", "screen"));
 
         Assert.Contains("Page/Label: \"1/2\"", screens[0]);
@@ -50,13 +44,13 @@ public class MenuTests
 
         Game.Play(dir, "wait 0.1", "click Macros", "click +", "field 1 Ab", "field 2 .a", "field 3 .b", "click Color 3",
             "click Keys", "key F9 LeftCtrl", "click ScreenButton", "click Save");
-        Macro made = Assert.Single(Saved(dir));
+        Macro made = Assert.Single(Game.Saved(dir));
         Assert.Equal(("Ab", Palette.Colors[2], "B1"), (made.Name, made.Color, made.Button));
         Assert.Equal(new[] { ".a", ".b" }, made.Commands);
         Assert.Equal(new[] { "LeftCtrl", "F9" }, made.Keys);
 
         Game.Play(dir, "wait 0.1", "click Macros", "click Edit", "click Tile", "click Edit 2", "field 2 .c", "click Save");
-        Macro changed = Assert.Single(Saved(dir));
+        Macro changed = Assert.Single(Game.Saved(dir));
         Assert.Equal(("Ab", "B1"), (changed.Name, changed.Button));
         Assert.Equal(new[] { ".c", ".b" }, changed.Commands);
     }
@@ -65,13 +59,13 @@ public class MenuTests
     public void DeletingAMacroTakesTwoPresses()
     {
         string dir = Game.NewFolder();
-        Write(dir, "CommandBinds.macros.json", "[{ \"Name\": \"M1\", \"Commands\": [\".a\"] }]");
+        Game.Write(dir, "CommandBinds.macros.json", "[{ \"Name\": \"M1\", \"Commands\": [\".a\"] }]");
         string[] screens = Game.Screens(Game.Play(dir, "wait 0.1", "click Macros", "click Edit", "click Tile", "click Delete", "screen"));
         Assert.Contains("\"Sure?\"", screens[0]);
-        Assert.Single(Saved(dir));
+        Assert.Single(Game.Saved(dir));
 
         Game.Play(dir, "wait 0.1", "click Macros", "click Edit", "click Tile", "click Delete", "click Sure?");
-        Assert.Empty(Saved(dir));
+        Assert.Empty(Game.Saved(dir));
     }
 
     [Fact]
@@ -79,14 +73,14 @@ public class MenuTests
     {
         string dir = Game.NewFolder();
         string buttons = "\"Buttons\": [{ \"Id\": \"B1\", \"Text\": \"Go\" }, { \"Id\": \"B2\" }, { \"Id\": \"B3\" }]";
-        Write(dir, "CommandBinds.json", "{ " + buttons + " }");
-        Write(dir, "CommandBinds.macros.json", "[{ \"Name\": \"M1\", \"Commands\": [\".a\"], \"Button\": \"B2\" }]");
+        Game.Write(dir, "CommandBinds.json", "{ " + buttons + " }");
+        Game.Write(dir, "CommandBinds.macros.json", "[{ \"Name\": \"M1\", \"Commands\": [\".a\"], \"Button\": \"B2\" }]");
         string shown = Game.Screens(Game.Play(dir, "wait 0.1", "screen"))[0];
         Assert.Contains("Bind_B1 [1864,0 56x56] \"Go\"", shown);
         Assert.Contains("Bind_B2 [1864,0 56x56] \"M1\"", shown);
         Assert.Contains("Bind_B3 [1864,0 56x56] \"B3\"", shown);
 
-        Write(dir, "CommandBinds.json", "{ \"HideEmptyButtons\": true, " + buttons + " }");
+        Game.Write(dir, "CommandBinds.json", "{ \"HideEmptyButtons\": true, " + buttons + " }");
         shown = Game.Screens(Game.Play(dir, "wait 0.1", "screen"))[0];
         Assert.Equal(new[] { "Bind_B2" }, shown.Split('\n').Where(l => l.StartsWith("Bind_")).Select(l => l.Split(' ')[0]));
     }

@@ -23,7 +23,7 @@ public class StartTests
     public void MalformedSettingsFileFallsBackToTheDefaults()
     {
         string dir = Game.NewFolder();
-        File.WriteAllText(Path.Combine(dir, "CommandBinds.json"), "{ \"Menu\": ");
+        Game.Write(dir, "CommandBinds.json", "{ \"Menu\": ");
         string output = Game.Play(dir, "wait 0.1", "screen");
 
         Assert.Contains("CommandBinds.json could not be read, using defaults", output);
