@@ -88,7 +88,7 @@ internal static class Binds
         cmds = s.Split(';').Select(c => c.Trim()).Where(c => c.Length > 0).ToArray();
         error = null;
         if (cmds.Length == 0)           error = "no commands";
-        else if (cmds.Length > 6) error = $"{cmds.Length} commands, max {6}";
+        else if (cmds.Length > Plugin.MaxCommands) error = $"{cmds.Length} commands, max {Plugin.MaxCommands}";
         else
         {
             var bad = cmds.FirstOrDefault(c => !Plugin.IsCommand(c));

@@ -46,7 +46,7 @@ public static class Macros
                 c.Color ??= Palette.Default;
 
                 // one command per entry, at most 6
-                var split = c.Commands.SelectMany(Split).Take(6).ToList();
+                var split = c.Commands.SelectMany(Split).Take(Plugin.MaxCommands).ToList();
                 // The file is rewritten only when splitting or the cap of 6 actually changed
                 // something.
                 if (!split.SequenceEqual(c.Commands)) { c.Commands = split; changed = true; }
@@ -64,7 +64,7 @@ public static class Macros
             // Lines without exactly one TAB or with an unknown key are skipped; the key name is
             // case-insensitive.
             if (parts.Length != 2 || !Enum.TryParse(parts[0].Trim(), true, out Key key) || key == Key.None) continue;
-            var cmds = parts[1].Split(';').SelectMany(Split).Where(Plugin.IsCommand).Take(6).ToList();
+            var cmds = parts[1].Split(';').SelectMany(Split).Where(Plugin.IsCommand).Take(Plugin.MaxCommands).ToList();
             if (cmds.Count == 0) continue;
             // Names come from the count before the add, giving "M1", "M2"; past "M999" they exceed
             // MaxName and fail Check.

@@ -378,7 +378,7 @@ public static class Overlay
         float fieldW = EW - FieldX - Pad - 2f;          // the field spans the rest of the row
         float colorsY = LabelW;
         // Six command rows follow the colour row, with a small gap before the keys row.
-        float keysY = colorsY + 6 * Row + 4f;
+        float keysY = colorsY + Plugin.MaxCommands * Row + 4f;
         float buttonY = keysY + Row + 4f;
         float statusY = buttonY + 36f;
         float h = statusY + 36f + 4f + 30f + Pad;
@@ -394,9 +394,9 @@ public static class Overlay
 
         // Name, max name length visible right next to it
         RowLabel(Text.T("Имя", "Name"), 40f, 30f);
-        _name = Ui.Input(_editor, FieldX, 40f, 70f, 30f, 4, "M1", FontSize);
+        _name = Ui.Input(_editor, FieldX, 40f, 70f, 30f, Macros.MaxName, "M1", FontSize);
         Ui.Label(Ui.At(Ui.Rect(_editor, "NameHint"), FieldX + 80f, 40f, fieldW - 80f, 30f),
-            Text.T($"до {4} символов", $"up to {4} characters"), 13f, Ui.Dim, TextAlignmentOptions.Left);
+            Text.T($"до {Macros.MaxName} символов", $"up to {Macros.MaxName} characters"), 13f, Ui.Dim, TextAlignmentOptions.Left);
 
         // name color swatches
         RowLabel(Text.T("Цвет имени", "Name color"), 78f, 24f);
@@ -410,7 +410,7 @@ public static class Overlay
         }
 
         // Commands
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < Plugin.MaxCommands; i++)
         {
             float y = colorsY + i * Row;
             RowLabel(Text.T($"Команда {i + 1}", $"Command {i + 1}"), y, 30f);
@@ -455,7 +455,7 @@ public static class Overlay
         _editing = m;
         _name.text = m?.Name ?? "";
         // A new macro starts with this default name colour.
-        _color = m?.Color ?? "#e8d9c0";
+        _color = m?.Color ?? Palette.Default;
         for (int i = 0; i < _commands.Count; i++)
             _commands[i].text = m != null && i < m.Commands.Count ? m.Commands[i] : "";
         // A copy, so clearing or re-recording keys does not touch the macro until it is saved.
