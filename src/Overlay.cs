@@ -199,7 +199,7 @@ public static class Overlay
 
         _editBox = Ui.At(Ui.Rect(_menu, "Edit"), w - 58f, 7f, 24f, 24f);
         Ui.Box(_editBox, Ui.Field, Ui.Border);
-        _editFill = Ui.Box(Ui.Fill(Ui.Rect(_editBox, "Fill"), 6f), Ui.Purple);
+        _editFill = Ui.Box(Ui.Fill(Ui.Rect(_editBox, "Fill"), 6f), Ui.Accent);
         _editFill.raycastTarget = false;
         Ui.Button(_editBox, () =>
         {
@@ -228,9 +228,9 @@ public static class Overlay
         // Bottom row: Edit, Run and Delete for the picked macro
         float third = (w - Pad * 2 - 12f) / 3f;
         _actions = Ui.At(Ui.Rect(_menu, "Actions"), Pad, Header + gridH + 8f, w - Pad * 2, Bar);
-        Ui.TextButton(_actions, Text.T("Изменить", "Edit"), 0f, 0f, third, Bar, Ui.Purple, () => { if (_selected != null) OpenEditor(_selected); });
-        Ui.TextButton(_actions, Text.T("Активировать", "Run"), third + 6f, 0f, third, Bar, Ui.Purple, () => { if (_selected != null) Plugin.Run(_selected); });
-        _deleteLabel = Ui.TextButton(_actions, "", (third + 6f) * 2f, 0f, third, Bar, Ui.Purple, Delete).Item2;
+        Ui.TextButton(_actions, Text.T("Изменить", "Edit"), 0f, 0f, third, Bar, Ui.Accent, () => { if (_selected != null) OpenEditor(_selected); });
+        Ui.TextButton(_actions, Text.T("Активировать", "Run"), third + 6f, 0f, third, Bar, Ui.Accent, () => { if (_selected != null) Plugin.Run(_selected); });
+        _deleteLabel = Ui.TextButton(_actions, "", (third + 6f) * 2f, 0f, third, Bar, Ui.Accent, Delete).Item2;
 
         _menu.gameObject.SetActive(false);
     }
@@ -335,8 +335,8 @@ public static class Overlay
 
             var macro = Macros.All[at];
             bool picked = macro == _selected;
-            Ui.Box(cell, picked ? Color.Lerp(Ui.Field, Ui.Purple, 0.35f) : Ui.Field,
-                picked ? Ui.Purple : Ui.Border, picked ? 3 : 2);
+            Ui.Box(cell, picked ? Color.Lerp(Ui.Field, Ui.Accent, 0.35f) : Ui.Field,
+                picked ? Ui.Accent : Ui.Border, picked ? 3 : 2);
             var name = Ui.Label(cell, macro.Name, lay.TileSize * 0.42f, Ui.ParseColor(macro.Color), TextAlignmentOptions.Center);
             name.margin = new Vector4(3f, 0f, 3f, 0f);  // side padding: a max-width name should not kiss the edge
             // The lambda captures this iteration's macro, so each tile acts on its own entry.
@@ -441,7 +441,7 @@ public static class Overlay
         _status.enableWordWrapping = true;
 
         // Save / cancel
-        Ui.TextButton(_editor, Text.T("Сохранить", "Save"), EW - 12f - 130f, h - Pad - 30f, 130f, 30f, Ui.Purple, SaveEditor, FontSize);
+        Ui.TextButton(_editor, Text.T("Сохранить", "Save"), EW - 12f - 130f, h - Pad - 30f, 130f, 30f, Ui.Accent, SaveEditor, FontSize);
         Ui.TextButton(_editor, Text.T("Отмена", "Cancel"), EW - 12f - 130f - 140f, h - Pad - 30f, 130f, 30f, Ui.Border, CloseEditor, FontSize);
 
         _editor.gameObject.SetActive(false);
@@ -486,7 +486,7 @@ public static class Overlay
             // what's pressed so far, shown while recording so you can see it works
             string seen = KeyCombo.Describe(KeyCombo.Recorded.Select(k => k.ToString()));
             _keysLabel.text = seen.Length > 0 ? seen + " ..." : Text.T("Нажмите клавиши... (Esc - отмена)", "Press keys... (Esc cancels)");
-            _keysLabel.color = Ui.Purple;
+            _keysLabel.color = Ui.Accent;
         }
         else
         {

@@ -15,7 +15,7 @@ public static class Ui
     public static Color Back;
     public static Color Field;
     public static Color Border;
-    public static Color Purple;
+    public static Color Accent;
     public static Color TextColor;
     public static Color Dim;
     public static Color Error;
@@ -30,7 +30,7 @@ public static class Ui
         Back = ThemeColor(t.Background, d.Background, t.BackgroundOpacity);
         Field = ThemeColor(t.Field, d.Field, t.FieldOpacity);
         Border = ThemeColor(t.Border, d.Border, t.BorderOpacity);
-        Purple = ThemeColor(t.Accent, d.Accent, 100);
+        Accent = ThemeColor(t.Accent, d.Accent, 100);
         TextColor = ThemeColor(t.Text, d.Text, 100);
         Dim = ThemeColor(t.TextDim, d.TextDim, 100);
         Error = ThemeColor(t.Error, d.Error, 100);
