@@ -15,7 +15,7 @@ public class Macro
 {
     public string Name { get; set; } = "";
     public string Color { get; set; } = Palette.Default;
-    public List<string> Commands { get; set; } = new() { };
+    public List<string> Commands { get; set; } = new();
     public List<string> Keys { get; set; } = new();
     public string Button { get; set; } = ""; // panel button id
 

@@ -35,21 +35,21 @@ public static class Macros
             All.RemoveAll(m => m == null);
             bool changed = false;
 
-            foreach (var c in All)
+            foreach (var m in All)
             {
                 // Properties set to null in the file override the initializers, so they are
                 // restored here.
-                c.Commands ??= new List<string>(); // older config without some fields
-                c.Keys ??= new List<string>();
-                c.Button ??= "";
-                c.Name ??= "?";
-                c.Color ??= Palette.Default;
+                m.Commands ??= new List<string>(); // older config without some fields
+                m.Keys ??= new List<string>();
+                m.Button ??= "";
+                m.Name ??= "?";
+                m.Color ??= Palette.Default;
 
                 // one command per entry, at most 6
-                var split = c.Commands.SelectMany(Split).Take(Plugin.MaxCommands).ToList();
+                var split = m.Commands.SelectMany(Split).Take(Plugin.MaxCommands).ToList();
                 // The file is rewritten only when splitting or the cap of 6 actually changed
                 // something.
-                if (!split.SequenceEqual(c.Commands)) { c.Commands = split; changed = true; }
+                if (!split.SequenceEqual(m.Commands)) { m.Commands = split; changed = true; }
             }
             if (changed) Save();
             return;
@@ -100,8 +100,8 @@ public static class Macros
         // Length counts UTF-16 chars, so a surrogate pair uses two of the 4.
         if (m.Name.Length > MaxName) return Text.T($"Имя до {MaxName} символов", $"Name: up to {MaxName} characters");
         if (m.Commands.Count == 0) return Text.T("Нужна хотя бы одна команда", "At least one command is required");
-        var not = m.Commands.FirstOrDefault(c => !Plugin.IsCommand(c));
-        if (not != null) return Text.T($"«{not}» - не команда (должна начинаться с точки)", $"'{not}' is not a command (must start with '.')");
+        var bad = m.Commands.FirstOrDefault(c => !Plugin.IsCommand(c));
+        if (bad != null) return Text.T($"«{bad}» - не команда (должна начинаться с точки)", $"'{bad}' is not a command (must start with '.')");
         // Catches a line that Split would break into several commands.
         var joined = m.Commands.FirstOrDefault(c => NextCommand.IsMatch(c));
         if (joined != null) return Text.T($"«{joined}» - одна строка, одна команда", $"'{joined}': one command per line");

@@ -64,7 +64,7 @@ public static class Overlay
         Plugin.L.LogInfo($"[ui] built: {_cfg.Buttons.Count} on-screen button(s)");
     }
 
-    static readonly List<(Settings.Place place, RectTransform go, TextMeshProUGUI label)> _screen = new();
+    static readonly List<(Settings.Place place, RectTransform rect, TextMeshProUGUI label)> _screen = new();
 
     // Build screen buttons
     static void BuildScreenButtons()
@@ -78,15 +78,15 @@ public static class Overlay
 
         foreach (var place in _cfg.Buttons)
         {
-            var go = Ui.Anchored(Ui.Rect(_canvas, "Bind_" + place.Id), place.Anchor, place.X, place.Y, place.Width, place.Height);
-            Ui.Box(go, Ui.Back, Ui.Border);
-            var label = Ui.Label(go, "", Math.Min(24f, place.Height * 0.45f), Ui.Dim);
+            var rect = Ui.Anchored(Ui.Rect(_canvas, "Bind_" + place.Id), place.Anchor, place.X, place.Y, place.Width, place.Height);
+            Ui.Box(rect, Ui.Back, Ui.Border);
+            var label = Ui.Label(rect, "", Math.Min(24f, place.Height * 0.45f), Ui.Dim);
             label.margin = new Vector4(3f, 0f, 3f, 0f);
             var id = place.Id;
             // The macro is looked up at click time, so reassigning the button in the editor needs
             // no rebuild of the handler.
-            Ui.Button(go, () => { var m = Macros.OnButton(id); if (m != null) Plugin.Run(m); });
-            _screen.Add((place, go, label));
+            Ui.Button(rect, () => { var m = Macros.OnButton(id); if (m != null) Plugin.Run(m); });
+            _screen.Add((place, rect, label));
         }
         RefreshScreenButtons();
     }
@@ -94,12 +94,12 @@ public static class Overlay
     // Refresh screen buttons
     static void RefreshScreenButtons()
     {
-        foreach (var (place, go, label) in _screen)
+        foreach (var (place, rect, label) in _screen)
         {
             var m = Macros.OnButton(place.Id);
             // A button with no macro assigned is still shown with its configured text or id unless
             // HideEmptyButtons is set.
-            go.gameObject.SetActive(m != null || !_cfg.HideEmptyButtons);
+            rect.gameObject.SetActive(m != null || !_cfg.HideEmptyButtons);
             label.text = m?.Name ?? (string.IsNullOrEmpty(place.Text) ? place.Id : place.Text);
             label.color = m != null ? Ui.ParseColor(m.Color) : Ui.Dim;
         }
@@ -376,9 +376,9 @@ public static class Overlay
     static void BuildEditor()
     {
         float fieldW = EW - FieldX - Pad - 2f;          // the field spans the rest of the row
-        float colorsY = LabelW;
+        float commandsY = 78f + Row;
         // Six command rows follow the colour row, with a small gap before the keys row.
-        float keysY = colorsY + Plugin.MaxCommands * Row + 4f;
+        float keysY = commandsY + Plugin.MaxCommands * Row + 4f;
         float buttonY = keysY + Row + 4f;
         float statusY = buttonY + 36f;
         float h = statusY + 36f + 4f + 30f + Pad;
@@ -412,7 +412,7 @@ public static class Overlay
         // Commands
         for (int i = 0; i < Plugin.MaxCommands; i++)
         {
-            float y = colorsY + i * Row;
+            float y = commandsY + i * Row;
             RowLabel(Text.T($"Команда {i + 1}", $"Command {i + 1}"), y, 30f);
             _commands.Add(Ui.Input(_editor, FieldX, y, fieldW, 30f, 200, i == 0 ? ".command" : "", FontSize));
         }
