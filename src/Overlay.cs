@@ -42,7 +42,6 @@ public static class Overlay
 
     // ==================== BUILD ====================
 
-    // Build the canvas
     static void Build()
     {
         _root = new GameObject("CommandBindsOverlay");
@@ -66,7 +65,6 @@ public static class Overlay
 
     static readonly List<(Settings.Place place, RectTransform rect, TextMeshProUGUI label)> _screen = new();
 
-    // Build screen buttons
     static void BuildScreenButtons()
     {
         var menu = _cfg.MenuButton;
@@ -91,7 +89,6 @@ public static class Overlay
         RefreshScreenButtons();
     }
 
-    // Refresh screen buttons
     static void RefreshScreenButtons()
     {
         foreach (var (place, rect, label) in _screen)
@@ -109,7 +106,6 @@ public static class Overlay
 
     static Vector2 _winPos; // the window corner (px, up)
 
-    // Restore saved window position
     static string WindowFile => System.IO.Path.Combine(Paths.ConfigPath, "CommandBinds.window.txt");
 
     static void LoadWindowPos()
@@ -129,7 +125,6 @@ public static class Overlay
         catch { }
     }
 
-    // Save window position
     static void SaveWindowPos()
     {
         if (!_cfg.Window.RememberPosition) return;
@@ -181,10 +176,8 @@ public static class Overlay
     static int _page;
     static bool _confirmDelete;
 
-    // Macros per page
     static int PerPage => _cfg.Menu.Columns * _cfg.Menu.Rows;
 
-    // Build menu
     static void BuildMenu()
     {
         var lay = _cfg.Menu;
@@ -235,10 +228,8 @@ public static class Overlay
         _menu.gameObject.SetActive(false);
     }
 
-    // Open window menu
     static void ShowMenu() { _menu.gameObject.SetActive(true); Place(_menu); RefreshMenu(); }
 
-    // Open or close the menu
     static void ToggleMenu()
     {
         // The menu button steps back one level: from the editor to the menu, from the menu to
@@ -248,7 +239,6 @@ public static class Overlay
         else ShowMenu();
     }
 
-    // Close all windows
     public static void CloseAll()
     {
         KeyCombo.Cancel();
@@ -282,7 +272,6 @@ public static class Overlay
         RefreshScreenButtons();                     // might have been the row that a button points at
     }
 
-    // Refresh 
     static void RefreshMenu()
     {
         // The picked macro may have been removed elsewhere, so a stale pick and any pending delete
@@ -372,7 +361,6 @@ public static class Overlay
     const float Row = 34f;
     const float FontSize = 15f; // fields everywhere share this so a whole window reads as one
 
-    // Build
     static void BuildEditor()
     {
         float fieldW = EW - FieldX - Pad - 2f;          // the field spans the rest of the row
@@ -474,7 +462,6 @@ public static class Overlay
         ShowMenu();
     }
 
-    // Refresh editor
     static void RefreshEditor()
     {
         // The picked swatch gets a light ring; the others blend into the background.
@@ -526,7 +513,6 @@ public static class Overlay
         RefreshEditor();
     }
 
-    // Save macro
     static void SaveEditor()
     {
         var m = new Macro
@@ -587,7 +573,6 @@ public static class Overlay
         Drag();
     }
 
-    // Drag 
     static void Drag()
     {
         var mouse = Mouse.current;
